@@ -266,6 +266,15 @@ namespace Calculator
                         Output.Enqueue(OpStack.Pop());
                 }
 
+                // разделитель аргументов функции: операторы первого аргумента - в выход, до левой скобки
+                if (GetLexemType(Lexem, _ExpressionBase) == LexemType.Semi)
+                {
+                    while ((OpStack.Count != 0) && (GetLexemType(OpStack.Peek(), _ExpressionBase) != LexemType.LeftBracket))
+                    {
+                        Output.Enqueue(OpStack.Pop());
+                    }
+                }
+
                 if (GetLexemType(Lexem, _ExpressionBase) == LexemType.Operator)
                 {
                     // унарный минус

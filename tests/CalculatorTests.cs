@@ -49,6 +49,14 @@ namespace CalculatorTests
         }
 
         [Theory]
+        [InlineData("POW(2+1;3)", "27")]
+        [InlineData("POW(-2;2)", "4")]
+        public void SemiEndsFirstArgument(string Expression, string Expected)
+        {
+            Assert.Equal(Expected, Result(Expression));
+        }
+
+        [Theory]
         [InlineData("PI", 10, "3.1415926535897932")]
         [InlineData("EX", 10, "2.7182818284590452")]
         [InlineData("GR", 10, "1.6180339887498948")]
@@ -89,6 +97,7 @@ namespace CalculatorTests
 
         [Theory]
         [InlineData("2+3*4", "2 3 4 * +")]
+        [InlineData("POW(2+1;3)", "2 1 + 3 POW")]
         public void GivesReversePolishNotation(string Expression, string Expected)
         {
             Calculator.Calculator Calc = new Calculator.Calculator(Expression, 10, 10, Operand.Dimension.none);
