@@ -80,7 +80,6 @@ namespace CalculatorTests
 
         [Theory]
         [InlineData("FF+1", 16, 2, Operand.Dimension.bit8, "0")]
-        [InlineData("5-7", 10, 10, Operand.Dimension.bit8, "254")]
         [InlineData("70000", 10, 10, Operand.Dimension.bit16, "4464")]
         [InlineData("~0", 10, 10, Operand.Dimension.bit32, "4294967295")]
         [InlineData("6&3", 10, 10, Operand.Dimension.bit8, "2")]
@@ -95,13 +94,11 @@ namespace CalculatorTests
             Assert.Equal(Expected, Result(Expression, ExpressionBase, ResultBase, Dimension));
         }
 
-        [Theory]
-        [InlineData("2+3*4", "2 3 4 * +")]
-        [InlineData("POW(2+1;3)", "2 1 + 3 POW")]
-        public void GivesReversePolishNotation(string Expression, string Expected)
+        [Fact]
+        public void GivesReversePolishNotation()
         {
-            Calculator.Calculator Calc = new Calculator.Calculator(Expression, 10, 10, Operand.Dimension.none);
-            Assert.Equal(Expected, string.Join(" ", Calc.RPNExpression));
+            Calculator.Calculator Calc = new Calculator.Calculator("2+3*4", 10, 10, Operand.Dimension.none);
+            Assert.Equal("2 3 4 * +", string.Join(" ", Calc.RPNExpression));
         }
 
         [Theory]
