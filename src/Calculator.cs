@@ -168,8 +168,9 @@ namespace Calculator
                 //если операнд
                 if (TypeLexem == LexemType.Operand)
                 {
-                    // "жадно" добираем операнды
-                    if (GetLexemType(Lexem + Expression.Substring(0, 1), _ExpressionBase) == LexemType.Operand)
+                    // "жадно" добираем операнды; в 16-ричной системе операнд может оказаться началом имени функции (ABS, COS, FLOOR)
+                    if ((GetLexemType(Lexem + Expression.Substring(0, 1), _ExpressionBase) == LexemType.Operand)
+                        || (Array.Exists(Functions, f => (Lexem + Expression).StartsWith(f))))
                     {
                         Lexem += Expression.Substring(0, 1);
                         Expression = Expression.Substring(1);

@@ -441,7 +441,7 @@ namespace Calculator
 
         public static Operand Ln(Operand a)
         {
-            return Log(a, new Operand(Math.E.ToString(), a.Dim));
+            return new Operand(Math.Log(Convert.ToDouble(a.GetValue(DigitsAfterDot))).ToString(), a.Dim);
         }
 
         public static Operand Lg(Operand a)

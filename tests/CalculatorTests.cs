@@ -73,6 +73,7 @@ namespace CalculatorTests
         [InlineData("5-7", 10, 16, "-2")]
         [InlineData("A.8", 16, 10, "10.5")]
         [InlineData("10.5", 10, 8, "12.4000000000")]
+        [InlineData("COS(0)+ABS(-A)+FLOOR(A.8)", 16, 10, "21")]
         public void ConvertsBetweenBases(string Expression, int ExpressionBase, int ResultBase, string Expected)
         {
             Assert.Equal(Expected, Result(Expression, ExpressionBase, ResultBase));
@@ -87,6 +88,7 @@ namespace CalculatorTests
         [InlineData("6^3", 10, 10, Operand.Dimension.bit8, "5")]
         [InlineData("ROL(1;3)", 10, 10, Operand.Dimension.bit8, "8")]
         [InlineData("ROR(16;2)", 10, 10, Operand.Dimension.bit8, "4")]
+        [InlineData("LN(100)", 10, 10, Operand.Dimension.bit8, "4")]
         [InlineData("LOW(1234)", 16, 16, Operand.Dimension.bit16, "34")]
         [InlineData("HI(1234)", 16, 16, Operand.Dimension.bit16, "1200")]
         public void MasksToWordSize(string Expression, int ExpressionBase, int ResultBase, Operand.Dimension Dimension, string Expected)
