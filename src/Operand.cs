@@ -32,14 +32,14 @@ namespace Calculator
         {
             this._Dim = Dimension.none;
             this._Value = Value.Replace(PossibleDot, CorrectDot);
-            this._Base = DigitsAfterDot;
+            this._Base = 10;
 
         }
         public Operand(string Value, Dimension Dim)
         {
             this._Dim = Dim;
             this._Value = Value.Replace(PossibleDot, CorrectDot);
-            this._Base = DigitsAfterDot;
+            this._Base = 10;
         }
         public Operand(string Value, int Base)
         {
@@ -134,7 +134,7 @@ namespace Calculator
         private static string ConvertToNumber(string Val, int Base)
         {
 
-            if (Base == DigitsAfterDot) return Val;
+            if (Base == 10) return Val;
 
             if (Val == "") return "";
 
@@ -203,7 +203,7 @@ namespace Calculator
         // Конвертация в десятичное
         private static string ConvertToDec(string Val, int Base)
         {
-            if (Base == DigitsAfterDot) return Val;
+            if (Base == 10) return Val;
 
             if (Val == "") return "";
 
@@ -307,7 +307,7 @@ namespace Calculator
 
         private static Operand Sum(Operand a, Operand b)
         {
-            return new Operand((Convert.ToDouble(a.GetValue(DigitsAfterDot)) + Convert.ToDouble(b.GetValue(DigitsAfterDot))).ToString(), GetMaxDim(a, b));
+            return new Operand((Convert.ToDouble(a.GetValue(10)) + Convert.ToDouble(b.GetValue(10))).ToString(), GetMaxDim(a, b));
         }
 
         public static Operand operator -(Operand a, Operand b)
@@ -317,7 +317,7 @@ namespace Calculator
 
         private static Operand Sub(Operand a, Operand b)
         {
-            return new Operand((Convert.ToDouble(a.GetValue(DigitsAfterDot)) - Convert.ToDouble(b.GetValue(DigitsAfterDot))).ToString(), GetMaxDim(a, b));
+            return new Operand((Convert.ToDouble(a.GetValue(10)) - Convert.ToDouble(b.GetValue(10))).ToString(), GetMaxDim(a, b));
         }
 
         public static Operand operator *(Operand a, Operand b)
@@ -326,7 +326,7 @@ namespace Calculator
         }
         private static Operand Mult(Operand a, Operand b)
         {
-            return new Operand((Convert.ToDouble(a.GetValue(DigitsAfterDot)) * Convert.ToDouble(b.GetValue(DigitsAfterDot))).ToString(), GetMaxDim(a, b));
+            return new Operand((Convert.ToDouble(a.GetValue(10)) * Convert.ToDouble(b.GetValue(10))).ToString(), GetMaxDim(a, b));
         }
 
         public static Operand operator /(Operand a, Operand b)
@@ -336,7 +336,7 @@ namespace Calculator
 
         private static Operand Div(Operand a, Operand b)
         {
-            return new Operand((Convert.ToDouble(a.GetValue(DigitsAfterDot)) / Convert.ToDouble(b.GetValue(DigitsAfterDot))).ToString(), GetMaxDim(a, b));
+            return new Operand((Convert.ToDouble(a.GetValue(10)) / Convert.ToDouble(b.GetValue(10))).ToString(), GetMaxDim(a, b));
         }
 
         public static Operand operator %(Operand a, Operand b)
@@ -346,7 +346,7 @@ namespace Calculator
 
         private static Operand Mod(Operand a, Operand b)
         {
-            return new Operand((Convert.ToDouble(a.GetValue(DigitsAfterDot)) % Convert.ToDouble(b.GetValue(DigitsAfterDot))).ToString(), GetMaxDim(a, b));
+            return new Operand((Convert.ToDouble(a.GetValue(10)) % Convert.ToDouble(b.GetValue(10))).ToString(), GetMaxDim(a, b));
         }
 
         //=============================Исключения
@@ -374,7 +374,7 @@ namespace Calculator
         {
             if (a.Dim == Dimension.none) throw new CalcException(CalcException.Error.BinOperationOnWordNonlimited);
 
-            return new Operand((~Convert.ToInt64(a.GetValue(DigitsAfterDot))).ToString(), a.Dim);
+            return new Operand((~Convert.ToInt64(a.GetValue(10))).ToString(), a.Dim);
         }
 
         public static Operand operator &(Operand a, Operand b)
@@ -387,7 +387,7 @@ namespace Calculator
             if (a.Dim == Dimension.none) throw new CalcException(CalcException.Error.BinOperationOnWordNonlimited);
             if (b.Dim == Dimension.none) throw new CalcException(CalcException.Error.BinOperationOnWordNonlimited);
 
-            return new Operand((Convert.ToInt64(a.GetValue(DigitsAfterDot)) & Convert.ToInt64(b.GetValue(DigitsAfterDot))).ToString(), a.Dim);
+            return new Operand((Convert.ToInt64(a.GetValue(10)) & Convert.ToInt64(b.GetValue(10))).ToString(), a.Dim);
         }
 
         public static Operand operator |(Operand a, Operand b)
@@ -400,7 +400,7 @@ namespace Calculator
             if (a.Dim == Dimension.none) throw new CalcException(CalcException.Error.BinOperationOnWordNonlimited);
             if (b.Dim == Dimension.none) throw new CalcException(CalcException.Error.BinOperationOnWordNonlimited);
 
-            return new Operand((Convert.ToInt64(a.GetValue(DigitsAfterDot)) | Convert.ToInt64(b.GetValue(DigitsAfterDot))).ToString(), a.Dim);
+            return new Operand((Convert.ToInt64(a.GetValue(10)) | Convert.ToInt64(b.GetValue(10))).ToString(), a.Dim);
         }
 
         public static Operand operator ^(Operand a, Operand b)
@@ -413,7 +413,7 @@ namespace Calculator
             if (a.Dim == Dimension.none) throw new CalcException(CalcException.Error.BinOperationOnWordNonlimited);
             if (b.Dim == Dimension.none) throw new CalcException(CalcException.Error.BinOperationOnWordNonlimited);
 
-            return new Operand((Convert.ToInt64(a.GetValue(DigitsAfterDot)) ^ Convert.ToInt64(b.GetValue(DigitsAfterDot))).ToString(), a.Dim);
+            return new Operand((Convert.ToInt64(a.GetValue(10)) ^ Convert.ToInt64(b.GetValue(10))).ToString(), a.Dim);
         }
 
 
@@ -421,82 +421,82 @@ namespace Calculator
 
         public static Operand Power(Operand a, Operand b)
         {
-            return new Operand(Math.Pow(Convert.ToDouble(a.GetValue(DigitsAfterDot)), Convert.ToDouble(b.GetValue(DigitsAfterDot))).ToString(), GetMaxDim(a, b));
+            return new Operand(Math.Pow(Convert.ToDouble(a.GetValue(10)), Convert.ToDouble(b.GetValue(10))).ToString(), GetMaxDim(a, b));
         }
 
         public static Operand Root(Operand a, Operand b)
         {
-            return new Operand(Math.Pow(Convert.ToDouble(a.GetValue(DigitsAfterDot)), 1 / Convert.ToDouble(b.GetValue(DigitsAfterDot))).ToString(), GetMaxDim(a, b));
+            return new Operand(Math.Pow(Convert.ToDouble(a.GetValue(10)), 1 / Convert.ToDouble(b.GetValue(10))).ToString(), GetMaxDim(a, b));
         }
 
         public static Operand Sqrt(Operand a)
         {
-            return new Operand(Math.Sqrt(Convert.ToDouble(a.GetValue(DigitsAfterDot))).ToString(), a.Dim);
+            return new Operand(Math.Sqrt(Convert.ToDouble(a.GetValue(10))).ToString(), a.Dim);
         }
 
         public static Operand Log(Operand a, Operand b)
         {
-            return new Operand(Math.Log(Convert.ToDouble(a.GetValue(DigitsAfterDot)), Convert.ToDouble(b.GetValue(DigitsAfterDot))).ToString(), GetMaxDim(a, b));
+            return new Operand(Math.Log(Convert.ToDouble(a.GetValue(10)), Convert.ToDouble(b.GetValue(10))).ToString(), GetMaxDim(a, b));
         }
 
         public static Operand Ln(Operand a)
         {
-            return new Operand(Math.Log(Convert.ToDouble(a.GetValue(DigitsAfterDot))).ToString(), a.Dim);
+            return new Operand(Math.Log(Convert.ToDouble(a.GetValue(10))).ToString(), a.Dim);
         }
 
         public static Operand Lg(Operand a)
         {
-            return new Operand(Math.Log10(Convert.ToDouble(a.GetValue(DigitsAfterDot))).ToString(), a.Dim);
+            return new Operand(Math.Log10(Convert.ToDouble(a.GetValue(10))).ToString(), a.Dim);
         }
 
         public static Operand Round(Operand a)
         {
-            return new Operand(Math.Round(Convert.ToDouble(a.GetValue(DigitsAfterDot))).ToString(), a.Dim);
+            return new Operand(Math.Round(Convert.ToDouble(a.GetValue(10))).ToString(), a.Dim);
         }
 
         public static Operand Floor(Operand a)
         {
-            return new Operand(Math.Floor(Convert.ToDouble(a.GetValue(DigitsAfterDot))).ToString(), a.Dim);
+            return new Operand(Math.Floor(Convert.ToDouble(a.GetValue(10))).ToString(), a.Dim);
         }
 
         public static Operand Sin(Operand a)
         {
-            return new Operand(Math.Sin(Convert.ToDouble(a.GetValue(DigitsAfterDot))).ToString(), a.Dim);
+            return new Operand(Math.Sin(Convert.ToDouble(a.GetValue(10))).ToString(), a.Dim);
         }
 
         public static Operand Cos(Operand a)
         {
-            return new Operand(Math.Cos(Convert.ToDouble(a.GetValue(DigitsAfterDot))).ToString(), a.Dim);
+            return new Operand(Math.Cos(Convert.ToDouble(a.GetValue(10))).ToString(), a.Dim);
         }
 
         public static Operand Tan(Operand a)
         {
-            return new Operand(Math.Tan(Convert.ToDouble(a.GetValue(DigitsAfterDot))).ToString(), a.Dim);
+            return new Operand(Math.Tan(Convert.ToDouble(a.GetValue(10))).ToString(), a.Dim);
         }
 
         public static Operand ASin(Operand a)
         {
-            return new Operand(Math.Asin(Convert.ToDouble(a.GetValue(DigitsAfterDot))).ToString(), a.Dim);
+            return new Operand(Math.Asin(Convert.ToDouble(a.GetValue(10))).ToString(), a.Dim);
         }
 
         public static Operand ACos(Operand a)
         {
-            return new Operand(Math.Acos(Convert.ToDouble(a.GetValue(DigitsAfterDot))).ToString(), a.Dim);
+            return new Operand(Math.Acos(Convert.ToDouble(a.GetValue(10))).ToString(), a.Dim);
         }
 
         public static Operand ATan(Operand a)
         {
-            return new Operand(Math.Atan(Convert.ToDouble(a.GetValue(DigitsAfterDot))).ToString(), a.Dim);
+            return new Operand(Math.Atan(Convert.ToDouble(a.GetValue(10))).ToString(), a.Dim);
         }
 
         public static Operand Abs(Operand a)
         {
-            return new Operand(Math.Abs(Convert.ToDouble(a.GetValue(DigitsAfterDot))).ToString(), a.Dim);
+            return new Operand(Math.Abs(Convert.ToDouble(a.GetValue(10))).ToString(), a.Dim);
         }
 
         public static Operand Factorial(Operand a)
         {
-            double Val = Convert.ToDouble(a.GetValue(DigitsAfterDot));
+            double Val = Convert.ToDouble(a.GetValue(10));
             double Res = 1d;
             for (int i = 1; i <= Val; i++) Res *= i;
             return new Operand(Res.ToString(), a.Dim);
