@@ -263,14 +263,12 @@ namespace Calculator
             {
                 case Dimension.bit8:
                     {
-                        Int64 v = Num & 0xFF;
-                        Res = v.ToString();
+                        Res = (Num & 0xFF).ToString();
                     }
                     break;
                 case Dimension.bit16:
                     {
-                        Int64 v = Num & 0xFFFF;
-                        Res = v.ToString();
+                        Res = (Num & 0xFFFF).ToString();
                     }
                     break;
                 case Dimension.bit32:
