@@ -93,7 +93,7 @@ namespace Calculator
         }
 
         // Парсит цифру в строку
-        private static string DigitToNumder(UInt64 Digit, int Base)
+        private static string DigitToNumber(UInt64 Digit, int Base)
         {
             if (Base != 16) return Digit.ToString();
 
@@ -176,7 +176,7 @@ namespace Calculator
             string IntRes = "";
             while (IntPartInt >= 0)
             {
-                IntRes = DigitToNumder(IntPartInt % (UInt64)Base, Base) + IntRes;
+                IntRes = DigitToNumber(IntPartInt % (UInt64)Base, Base) + IntRes;
                 IntPartInt = IntPartInt / (UInt64)Base;
                 if (IntPartInt == 0) break;
             }
@@ -190,7 +190,7 @@ namespace Calculator
             {
                 UInt64 x = FracPartInt * (UInt64)Base;
 
-                FracRes += DigitToNumder(x / FracScale, Base);
+                FracRes += DigitToNumber(x / FracScale, Base);
                 FracPartInt = x % FracScale;
             }
 
