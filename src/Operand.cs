@@ -194,7 +194,7 @@ namespace Calculator
                 FracPartInt = x % FracScale;
             }
 
-            if ((FracRes != CorrectDot) && (FracRes != "." + 0))
+            if ((FracRes != CorrectDot) && (FracRes != CorrectDot + "0"))
                 IntRes += FracRes;
 
             return Znak + IntRes;
